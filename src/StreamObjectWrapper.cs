@@ -123,9 +123,10 @@ namespace RalroZo.SaveToOldStreamTool
             // Writes the first cb bytes of pv, always from offset 0, so cb must not exceed
             // pv.Length or the target stream throws. CanWrite is checked on every call, so a
             // stream that stops being writable mid-save fails at the next write rather than at
-            // construction.
+            // construction. After a write, cb is stored at pcbWritten unless it is null.
             if (outStream.CanWrite) outStream.Write(pv, 0, cb);
                 else throw new NotSupportedException("Write method is not supported in the given stream type!");
+            if (pcbWritten != IntPtr.Zero) Marshal.WriteInt32(pcbWritten, cb);
         }
 
         /// <summary>

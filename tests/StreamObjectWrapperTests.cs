@@ -26,8 +26,19 @@ namespace RalroZo.SaveToOldStreamTool.Tests
             MemoryStream target = new MemoryStream();
             UCOMIStream stream = new StreamObjectWrapper(target);
 
-            stream.Write(new byte[] { 1, 2, 3 }, 3, IntPtr.Zero);
-            stream.Write(new byte[] { 4, 5, 6, 7 }, 2, IntPtr.Zero);
+            IntPtr written = Marshal.AllocHGlobal(4);
+            try
+            {
+                Marshal.WriteInt32(written, -1);
+                stream.Write(new byte[] { 1, 2, 3 }, 3, IntPtr.Zero);
+                stream.Write(new byte[] { 4, 5, 6, 7 }, 2, written);
+
+                Assert.Equal(2, Marshal.ReadInt32(written));
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(written);
+            }
 
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, target.ToArray());
             Assert.True(target.CanWrite);
